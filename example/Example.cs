@@ -108,7 +108,8 @@ public static class Example
                 + "; camera y " + Camera.main.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture));
         var platform = GameObject.Find("platform");
         if (platform != null)
-            s.AppendLine("  platform at " + Xy(platform.transform.position) + "; projectiles in flight: " + shown.Count(g => g.name == "projectile(Clone)")
+            s.AppendLine("  platform at " + Xy(platform.transform.position) + "; projectiles in flight: spit " + shown.Count(g => g.name == "spit(Clone)")
+                + ", lava " + shown.Count(g => g.name == "lava(Clone)")
                 + "; flower SpitState: " + GameObject.Find("flower").GetComponent<Animator>().GetBool("SpitState"));
         var sound = SoundManager.instance;
         if (sound != null)
@@ -265,7 +266,7 @@ public static class Example
         jumper.AddComponent<BoxCollider2D>();
         jumper.AddComponent<Rigidbody2D>();
         var game = Obj("MainController").AddComponent<MainController>();
-        game.force = 10f;
+        game.force = 15f;
         game.radius = 3f;
         game.jumper = jumper;
         game.explosionAnimation = Host.Prefab("explosion");
@@ -333,15 +334,15 @@ public static class Example
         var flower = Obj("flower", 2f, 1f);
         flower.AddComponent<Animator>();
         var spitter = flower.AddComponent<SpitterFlowerBehaviour>();
-        spitter.projectile = Projectile();
+        spitter.projectile = Projectile("spit");
         spitter.spitPoint = Obj("spitPoint", 1.7f, 1.3f, flower).transform;
         var volcano = Obj("volcano", -3f, -1f).AddComponent<VolcanoBehaviour>();
-        volcano.projectile = Projectile();
+        volcano.projectile = Projectile("lava");
     }
 
-    static GameObject Projectile()
+    static GameObject Projectile(string name)
     {
-        var g = Host.Prefab("projectile");
+        var g = Host.Prefab(name);
         g.AddComponent<Rigidbody2D>();
         g.AddComponent<BoxCollider2D>();
         return g;

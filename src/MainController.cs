@@ -251,8 +251,7 @@ public class MainController : MonoBehaviour {
 		{
 			float minutes = Mathf.FloorToInt(timeLimit / 60F);
 			float seconds = Mathf.FloorToInt(timeLimit % 60F);
-			// The start display uses hundredths, while the running timer shows tenths.
-			float milliseconds = Mathf.FloorToInt((timeLimit * 100F) % 100F);
+			float milliseconds = Mathf.FloorToInt((timeLimit * 10F) % 10F);
 			timerText.text = minutes + ":" + seconds + ":" + milliseconds;
 		}
 
@@ -642,9 +641,7 @@ public class MainController : MonoBehaviour {
 		var calc = 1 - (calc_pos.magnitude / expRadius);
 		if (calc <= 0) {calc = 0;}
 
-		// ForceMode2D.Force is applied once, on the frame of the tap, so the push depends on the
-		// timestep rather than acting as an impulse.
-		body.AddForce(calc_pos.normalized * expForce * calc, ForceMode2D.Force);
+		body.AddForce(calc_pos.normalized * expForce * calc, ForceMode2D.Impulse);
 	}
 	
 	//camera control
@@ -839,9 +836,7 @@ public class MainController : MonoBehaviour {
 
         if(currentLevel.levelType != 3) {
 			if(currentLevel.bestTime > timer || currentLevel.bestTime == 0) { currentLevel.bestTime = timer; }
-			// Uses currentLevel.bombs rather than bombsMax, so this count can differ from the
-			// bombs used shown on the result screen.
-			if(currentLevel.bestBombs > currentLevel.bombs - bombsCurrent) { currentLevel.bestBombs = currentLevel.bombs - bombsCurrent; }
+			if(currentLevel.bestBombs > bombsMax - bombsCurrent) { currentLevel.bestBombs = bombsMax - bombsCurrent; }
         }
 
 		processDataStorage.Save(gameSaveData);
