@@ -85,12 +85,14 @@ public static class Example
         Frame();
     }
 
-    // A frame; a scene loaded in it gets its first frame too.
+    // A frame; what a scene load in it builds gets its first frame too.
     static void Frame()
     {
-        var scene = Host.scene;
-        Host.Frame();
-        if (Host.scene != scene) Host.Frame();
+        for (int loads = -1; loads != Host.loadsDone;)
+        {
+            loads = Host.loadsDone;
+            Host.Frame();
+        }
     }
 
     public static string Show()

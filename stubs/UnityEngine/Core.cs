@@ -128,6 +128,7 @@ namespace UnityEngine
         // Builds a scene by name; true: adds the level layout to the scene as it is.
         public static Action<string, bool> sceneBuilder;
         public static string scene;
+        public static int loadsDone;
         static readonly List<(string name, bool additive)> loads = new List<(string, bool)>();
 
         internal static void Load(string name, bool additive) => loads.Add((name, additive));
@@ -177,6 +178,7 @@ namespace UnityEngine
                     scene = name;
                 }
                 sceneBuilder(name, additive);
+                loadsDone++;
             }
         }
 
