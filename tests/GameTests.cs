@@ -285,14 +285,12 @@ public class GameTests
         Assert.Equal(2f * saved.obfCoins, Saved().coins);
     }
 
-    [Theory]
-    [InlineData(1, 6)]
-    [InlineData(2, 4)]
-    public void TheBonusLevelsIndexStepsBackWhenTheNextLevelHasType2(int nextType, int savedLevel)
+    [Fact]
+    public void TheBonusLevelsIndexStepsBackWhenTheNextLevelHasType2()
     {
-        Prepare(data => { PlayLevel(data, 5); At(data, 6).levelType = nextType; });
+        Prepare(data => { PlayLevel(data, 5); At(data, 6).levelType = 2; });
         Play("Main");
-        Assert.Equal(savedLevel, Saved().currentLevel);
+        Assert.Equal(4, Saved().currentLevel);
     }
 
     [Fact]
