@@ -622,7 +622,7 @@ public class MainController : MonoBehaviour {
 		}
 
 		//blink bomb counter
-		if (bombsCurrent <= 3 && Time.time > nextBlinkBombs) {
+		if (bombsMax > 0 && bombsCurrent <= 3 && Time.time > nextBlinkBombs) {
 			nextBlinkBombs = Time.time + blinkRateBombs;
 			if(bombsCounter.activeSelf){
 				bombsCounter.SetActive(false);
@@ -861,6 +861,7 @@ public class MainController : MonoBehaviour {
 			}
 			if (gameSaveData.currentLevel > 41 && gameSaveData.currentWorld == 3)
 			{
+				Time.timeScale = 1f;
 				Application.LoadLevel("StoryScreenEnd");
 				return;
 			}

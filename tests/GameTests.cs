@@ -308,6 +308,7 @@ public class GameTests
         Prepare(data => { new ProcessDataStorage().NewWorld(3, 0f, data); PlayLevel(data, 41); });
         Play("Main", "goal", "press:next");
         Assert.Equal("StoryScreenEnd", Host.scene);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
