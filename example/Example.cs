@@ -50,6 +50,7 @@ public static class Example
         UnityEngine.Screen.width = width;
         UnityEngine.Screen.height = height;
         Application.persistentDataPath = save;
+        System.IO.Directory.CreateDirectory(save);
         Host.sceneBuilder = Build;
         Application.LoadLevel(scene);
         Frame();
