@@ -10,8 +10,8 @@ public class MainController : MonoBehaviour {
 
     public float force; //how powerful the explosion is
     public float radius;
-    public float uplift; //like pulling bordy up
-    private float bombTimerColdown = 0.4f; //time between allowed bombs
+    public float uplift; //like pulling body up
+    private float bombTimerCooldown = 0.4f; //time between allowed bombs
 	
 	public GameObject explosionAnimation;
 	public GameObject bombTimerAnimation;
@@ -445,7 +445,7 @@ public class MainController : MonoBehaviour {
 	
 					// The cooldown starts only after a bomb actually goes off; taps during the
 					// cooldown are dropped, not queued.
-					bombTimer = bombTimerColdown;
+					bombTimer = bombTimerCooldown;
 	
 					bombTimerInstance = Instantiate (bombTimerAnimation, worldPoint, Quaternion.identity) as GameObject;
 	
@@ -535,7 +535,7 @@ public class MainController : MonoBehaviour {
 		}
 
 
-		RectrictByBorders();
+		RestrictByBorders();
 
 
 		//bonus level end
@@ -666,7 +666,7 @@ public class MainController : MonoBehaviour {
 	}
 
 	//borders
-	void RectrictByBorders()
+	void RestrictByBorders()
 	{
 		Vector3 tmpPos = jumper.transform.position;
 		if (jumper.transform.position.x <= borderLeft) 
