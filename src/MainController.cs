@@ -321,7 +321,7 @@ public class MainController : MonoBehaviour {
 			}
         }
 
-        jumperRenderer = jumper.GetComponent(typeof(SpriteRenderer)) as SpriteRenderer;
+        jumperRenderer = jumper.GetComponent<SpriteRenderer>();
 
 		//blocked restart button
 		if (currentLevel.levelType == 3) {
@@ -634,7 +634,6 @@ public class MainController : MonoBehaviour {
 
 	void AddExplosionForce(Rigidbody2D body, float expForce, Vector3 expPosition, float expRadius, float uplift)
 	{
-		var dist = body.transform.position - expPosition; //bomb force
 		var calc_pos = body.transform.position - expPosition;
 		// Force falls off linearly with distance: at half the radius calc is 0.5, and at or beyond
 		// the radius it is clamped to 0.
