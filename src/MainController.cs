@@ -854,11 +854,11 @@ public class MainController : MonoBehaviour {
 			}
 
 			// Going past level 41 moves on to a new world, or to the ending screen after world 3.
-			if (gameSaveData.currentLevel > 41 && gameSaveData.currentWorld < 3)
+			if (gameSaveData.currentLevel > worldLevels && gameSaveData.currentWorld < 3)
 			{
 				gameSaveData = processDataStorage.NewWorld(gameSaveData.currentWorld + 1, gameSaveData.coins, gameSaveData);
 			}
-			if (gameSaveData.currentLevel > 41 && gameSaveData.currentWorld == 3)
+			if (gameSaveData.currentLevel > worldLevels && gameSaveData.currentWorld == 3)
 			{
 				Time.timeScale = 1f;
 				Application.LoadLevel("StoryScreenEnd");
