@@ -9,8 +9,8 @@ public class VolcanoBehaviour : MonoBehaviour
     private float waitDuration = 6f;
     private bool hostile = false;    
     private Vector2 direction;
-    private float paramV;
-    private float paramF;
+    private float spreadX;
+    private float launchForce;
     private GameObject clone;
     public GameObject projectile;
     public Transform spitPoint;
@@ -32,11 +32,11 @@ public class VolcanoBehaviour : MonoBehaviour
             // At most one projectile per 0.1 s, so about 40 per eruption.
             nextFire = Time.time + fireRate;
             clone = Instantiate(projectile, transform.position, Quaternion.identity) as GameObject;
-            paramV = Random.Range(-0.2f, 0.2f);
-            paramF = Random.Range(150f, 300f);
+            spreadX = Random.Range(-0.2f, 0.2f);
+            launchForce = Random.Range(150f, 300f);
             // Mostly upward, with the x part spread by up to 0.2 either way.
-            direction = new Vector2(paramV, 1f);            
-            clone.GetComponent<Rigidbody2D>().AddForce(direction * paramF);
+            direction = new Vector2(spreadX, 1f);            
+            clone.GetComponent<Rigidbody2D>().AddForce(direction * launchForce);
         }
     }
 
