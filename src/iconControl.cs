@@ -79,12 +79,12 @@ public class iconControl : MonoBehaviour
 	}
 
 
-	public void CloseLevelInfoMenu (bool sep)
+	public void CloseLevelInfoMenu (bool stopEscPropagation)
 	{
 		UILevelInfoMenu.SetActive (false);
 
 		MapController.mapController.isMenuOn = false;
-		MapController.mapController.stopEscPropagation = sep;
+		MapController.mapController.stopEscPropagation = stopEscPropagation;
 
 	}
 }

@@ -35,13 +35,13 @@ public class unlockLevel : MonoBehaviour
 		}
 	}
 
-	public void CloseLevelUnlockMenu(bool sep)
+	public void CloseLevelUnlockMenu(bool stopEscPropagation)
 	{
 		
 		UILevelUnlockMenu.SetActive(false);
 		
 		MapController.mapController.isMenuOn = false;
-		MapController.mapController.stopEscPropagation = sep;
+		MapController.mapController.stopEscPropagation = stopEscPropagation;
 		
 	}	
 	
